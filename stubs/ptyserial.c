@@ -1,0 +1,32 @@
+/*
+ * The activator's stand-in, preloaded into Mono (LD_PRELOAD) so that SerialPort.Open accepts a
+ * pseudo-terminal: where TIOCMGET or TIOCMSET (DTR, RTS) fails with ENOTTY, it reports success.
+ */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long request, ...)
+{
+    static int (*real)(int, unsigned long, void *);
+    va_list args;
+    va_start(args, request);
+    void *arg = va_arg(args, void *);
+    va_end(args);
+    if (!real)
+    {
+        real = (int (*)(int, unsigned long, void *))dlsym(RTLD_NEXT, "ioctl");
+    }
+    int result = real(fd, request, arg);
+    if (result == -1 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET))
+    {
+        if (request == TIOCMGET)
+        {
+            *(int *)arg = 0;
+        }
+        return 0;
+    }
+    return result;
+}
