@@ -71,24 +71,23 @@ namespace LampreyEelActivator
             {
                 double value = 0;
                 value += 256 * data[5];
-                value += 1 * data[4];
+                value += data[4];
                 // One count is 1/14.0625 units, so 65535 counts give about 4660.3.
                 value *= 0.07111111111111111;
                 return value;
             }
             set
             {
-                double value2 = value;
-                value2 *= 14.0625;
+                value *= 14.0625;
                 // Adds 0.5 so the later byte casts round to nearest instead of truncating; 1.0
                 // becomes 14.5625, stored as 14.
-                value2 = value2 + 0.5;
-                value2 = Math.Max(value2, 0);
+                value += 0.5;
+                value = Math.Max(value, 0);
                 // Caps just below 65536 so the high byte never exceeds 255.
-                value2 = Math.Min(value2, 65535.9);
-                data[5] = (byte)(value2 / 256);
-                value2 -= 256 * data[5];
-                data[4] = (byte)value2;
+                value = Math.Min(value, 65535.9);
+                data[5] = (byte)(value / 256);
+                value -= 256 * data[5];
+                data[4] = (byte)value;
             }
         }
 
@@ -99,21 +98,20 @@ namespace LampreyEelActivator
             {
                 double value = 0;
                 value += 256 * data[7];
-                value += 1 * data[6];
+                value += data[6];
                 value /= 256.0;
                 return value;
             }
             set
             {
-                double value2 = value;
                 // Fixed point with 8 fractional bits: 3.0 becomes 768, high byte 3, low byte 0.
-                value2 *= 256;
-                value2 = value2 + 0.5;
-                value2 = Math.Max(value2, 0);
-                value2 = Math.Min(value2, 65535.9);
-                data[7] = (byte)(value2 / 256);
-                value2 -= 256 * data[7];
-                data[6] = (byte)value2;
+                value *= 256;
+                value += 0.5;
+                value = Math.Max(value, 0);
+                value = Math.Min(value, 65535.9);
+                data[7] = (byte)(value / 256);
+                value -= 256 * data[7];
+                data[6] = (byte)value;
             }
         }
 
