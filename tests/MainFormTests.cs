@@ -8,7 +8,7 @@ namespace LampreyEelActivator.Tests
 {
 
     /// <summary>
-    /// One test a job through the real window, then the encoding rules of Parameters.
+    /// The real window at start, sending and failing to send, then the encoding rules of Parameters.
     /// </summary>
     public class MainFormTests
     {
